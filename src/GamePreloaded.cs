@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class GamePreloaded : MonoBehaviour
+{
+    void Awake()
+    {
+        HQ.Preloads.Game = this;
+    }
+}

@@ -1,0 +1,12 @@
+using UnityEngine;
+
+public class SkeletonParent : MonoBehaviour
+{
+    public SkeletonParent()
+    {
+    }
+
+    void Start()
+    {
+    }
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class TweenEffectParent : MonoBehaviour
+{
+    public Vector3 originalLocalPosition;
+}
