@@ -14,7 +14,7 @@ public class LogoScene : MonoBehaviour
 
 	void OnLevelWasLoaded()
 	{
-
+		if (Application.loadedLevelName == nextScene) madeItToGame = true;
 	}
 
 	// Use this for initialization

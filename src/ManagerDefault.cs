@@ -21,6 +21,7 @@ public class ManagerDefault : MonoBehaviour
 	void Awake()
 	{
 		HQ.managerDefault = this;
+		DontDestroyOnLoad(gameObject);
 		// A scene recorded by SceneNode is loaded in place of firstScene.
 		if (HQ.previousScene != string.Empty) {
 			Application.LoadLevel(HQ.previousScene);

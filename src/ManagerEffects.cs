@@ -28,7 +28,7 @@ public class ManagerEffects : MonoBehaviour
     void OnLevelWasLoaded()
     {
         GameObject main = GameObject.Find("Main");
-        GenPreCre("FadeEffect", "Fade Camera", Vector3.zero, (main != null) ? main.transform : null);
+        fadeCamera = GenPreCre("FadeEffect", "Fade Camera", Vector3.zero, (main != null) ? main.transform : null).GetComponent<Camera>();
     }
 
     void Update()
@@ -71,6 +71,7 @@ public class ManagerEffects : MonoBehaviour
 
     public FadeScript GenFade(FadeScript.Type fadeType, float duration, float delay_pre, float delay_post, HSVMaterial startingHSV, HQ.MathEasing.types easeType)
     {
+        precreFadeScript = GetPreCreatedObject(GetPreCreTypeOf("FadeEffect"), "Fade_Normal").GetComponent<FadeScript>();
         precreFadeScript.SetHSV(fadeType, duration, easeType, startingHSV);
         GameObject fadeObject = GenPreCre("FadeEffect", "Fade_Normal", fadeCamera.transform.position + Vector3.forward * 0.15f, fadeCamera.transform);
 

@@ -30,6 +30,11 @@ public class ManagerSound : MonoBehaviour
         
     }
 
+    public AudioSource OneShot_Random(AudioClip[] clips)
+    {
+        return OneShot_Random(clips, false);
+    }
+
     public AudioSource OneShot_Random(AudioClip[] clips, float volume)
     {
         return OneShot_Random(clips, volume, transform);
@@ -43,6 +48,11 @@ public class ManagerSound : MonoBehaviour
     public AudioSource OneShot_Random(AudioClip[] clips, float volume, Transform parent)
     {
         return OneShot(clips[Random.Range(0, clips.Length)], volume, parent);
+    }
+
+    public AudioSource OneShot(AudioClip clip)
+    {
+        return OneShot(clip, false);
     }
 
     public AudioSource OneShot(AudioClip clip, float volume)

@@ -215,7 +215,7 @@ public struct Passage
                 }
                 #endregion - - - - - - - - - - - - - - - - - - - -
 
-                if (twine.GetCurrentIfState() == Twine.IfState.True)
+                if (twine.GetCurrentIfState() == Twine.IfState.Free)
                 {
                     #region - - - - - Generate Links for display - - - - - 
                     if (text[i] == '[')
@@ -301,7 +301,7 @@ public struct Passage
 
         } while (lastText != text);
 
-        if (twine.GetCurrentIfState() == Twine.IfState.True)
+        if (twine.GetCurrentIfState() == Twine.IfState.Free)
         {
             return text;
         }

@@ -64,6 +64,11 @@ public class SoundMom : MonoBehaviour
         SetTargetVolumeOfAudioSource(scoreTallyOver90AudioSrc, (currentBGM == BGMMusics.ScorTally_Over90) ? bgmVolume : 0f, false);
     }
 
+    public void SwitchBGM(BGMMusics newBGM)
+    {
+        SwitchBGM(newBGM, false, false);
+    }
+
     // Switch BGM to new BGM, and optinally change the sound instantly
     public void SwitchBGM(BGMMusics newBGM, bool instant, bool instantFadeOutOld)
     {

@@ -22,6 +22,7 @@ public class StartupControls : StartupTransition {
         }
 
         base.Awake();
+        DontDestroyOnLoad(gameObject);
         HQ.ApplyStartupScreenSize();
     }
 

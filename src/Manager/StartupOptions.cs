@@ -14,6 +14,7 @@ namespace Manager {
                 }
 
                 base.Awake();
+                DontDestroyOnLoad(gameObject);
                 startupScene = Application.loadedLevelName;
                 HQ.ApplyStartupScreenSize();
             }

@@ -1,0 +1,7 @@
+public enum WindowType
+{
+    Windowed,
+    FullScreen,
+    WindowedMaximized,
+    Maximized
+}
