@@ -24,6 +24,8 @@ public static class Program
         }
         if (script == null) { Console.Error.WriteLine("usage: Example [--scene NAME] [--maps DIR] SCRIPT"); return 2; }
 
+        EngineLoop.LogHandler = (type, message) => Console.WriteLine((type == LogType.Log ? "" : type + ": ")
+            + (type == LogType.Exception ? string.Join(" ", message.Split('\n').Take(2).Select(l => l.Trim())) : message));
         Scenes.Register(maps);
         EngineLoop.LoadScene(scene);
         foreach (string raw in File.ReadAllLines(script))
@@ -91,15 +93,21 @@ public static class Program
         Console.WriteLine("> " + go.name + " has no method " + method);
     }
 
+    static string PathOf(GameObject go)
+    {
+        var parent = go.transform.parent;
+        return parent == null || parent.parent == null ? go.name : PathOf(parent.gameObject) + "/" + go.name;
+    }
+
     static void Show()
     {
         Console.WriteLine("> frame " + EngineLoop.FrameCount + ", scene " + Application.loadedLevelName + ", screen "
             + Screen.width + " x " + Screen.height + (Screen.fullScreen ? " full screen" : " windowed") + ", time scale " + Time.timeScale.ToString("0.##"));
         foreach (var go in EngineLoop.Objects.Where(o => o.activeInHierarchy))
         {
-            foreach (var t in go.GetComponents<TextMesh>()) if (t.text.Length > 0) Console.WriteLine(">   text " + go.name + ": " + t.text);
-            foreach (var t in go.GetComponents<TMPro.TextMeshPro>()) if (t.enabled && t.text.Length > 0) Console.WriteLine(">   text " + go.name + ": " + t.text);
-            foreach (var t in go.GetComponents<UnityEngine.UI.Text>()) if (t.enabled && t.text.Length > 0 && t.color.a > 0.01f) Console.WriteLine(">   text " + go.name + ": " + t.text);
+            foreach (var t in go.GetComponents<TextMesh>()) if (t.text.Length > 0) Console.WriteLine(">   text " + PathOf(go) + ": " + t.text);
+            foreach (var t in go.GetComponents<TMPro.TextMeshPro>()) if (t.enabled && t.text.Length > 0) Console.WriteLine(">   text " + PathOf(go) + ": " + t.text);
+            foreach (var t in go.GetComponents<UnityEngine.UI.Text>()) if (t.enabled && t.text.Length > 0 && t.color.a > 0.01f) Console.WriteLine(">   text " + PathOf(go) + ": " + t.text);
             foreach (var s in go.GetComponents<SpriteRenderer>()) if (s.enabled && go.name.StartsWith("Logo")) Console.WriteLine(">   logo " + go.name);
             foreach (var a in go.GetComponents<AudioSource>())
                 foreach (var clip in a.Sounding) if (a.volume > 0.01f) Console.WriteLine(">   sound " + clip.name + " (volume " + a.volume.ToString("0.##") + ")");

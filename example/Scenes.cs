@@ -359,7 +359,7 @@ public static class Scenes
         Bone("ArmRight", skeleton.transform, new Vector3(0.3f, 1.6f, 0), new Vector3(1, -1, 0), new Vector3(0.15f, 0.15f, 0.7f), 1f, torso, circle);
         Bone("LegLeft", skeleton.transform, new Vector3(-0.15f, 0.9f, 0), new Vector3(-0.2f, -1, 0), new Vector3(0.18f, 0.18f, 0.85f), 1f, torso, circle);
         Bone("LegRight", skeleton.transform, new Vector3(0.15f, 0.9f, 0), new Vector3(0.2f, -1, 0), new Vector3(0.18f, 0.18f, 0.85f), 1f, torso, circle);
-        var ground = Obj("GroundSkeleton", null, new Vector3(0, 0.1f, -2f));
+        var ground = Obj("GroundSkeleton", null, new Vector3(0, 0.1f, 1.5f));
         ground.transform.rotation = Quaternion.Euler(90, 0, 0);
 
         var manager = Obj("SkeletonManager").AddComponent<SkeletonManager>();

@@ -267,7 +267,7 @@ namespace UnityEngine
                 try { moved = top.MoveNext(); }
                 catch (Exception e) { Debug.LogException(e); moved = false; co.stack.Clear(); }
                 if (co.finished) return;
-                if (!moved) { co.stack.Pop(); continue; }
+                if (!moved) { if (co.stack.Count > 0) co.stack.Pop(); continue; }
                 object current = top.Current;
                 if (current is IEnumerator nested) { co.stack.Push(nested); continue; }
                 if (current is Coroutine child && !child.finished) { co.waitingOn = child; return; }

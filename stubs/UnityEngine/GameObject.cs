@@ -56,12 +56,13 @@ namespace UnityEngine
             EngineLoop.Awaken(this);
             return c;
         }
-        internal Component AddComponentInternal(Type type)
+        internal Component AddComponentInternal(Type type, bool addRequired = true)
         {
             if (type == typeof(RectTransform) || type == typeof(Transform)) return transform;
             var c = (Component)Activator.CreateInstance(type, true);
             c.Attach(this);
             components.Add(c);
+            if (addRequired)
             foreach (RequireComponent req in type.GetCustomAttributes(typeof(RequireComponent), true))
                 foreach (var t in new[] { req.m_Type0, req.m_Type1, req.m_Type2 })
                     if (t != null && GetComponent(t) == null) AddComponentInternal(t);

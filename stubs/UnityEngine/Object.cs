@@ -109,7 +109,7 @@ namespace UnityEngine
             foreach (var c in source.components)
             {
                 if (!IsAlive(c) || c is Transform) continue;
-                var copy = go.AddComponentInternal(c.GetType());
+                var copy = go.AddComponentInternal(c.GetType(), false);
                 map[c] = copy;
             }
             foreach (Transform child in source.transform.children.ToArray())
