@@ -145,6 +145,7 @@ public static class Scenes
 
     static void Loading()
     {
+        Cam("Main Camera", null, false).tag = "MainCamera";
         var manager = Obj("Manager");
         var loading = manager.AddComponent<Loading>();
         manager.AddComponent<ManagerDefault>().firstScene = "logo";
@@ -194,6 +195,7 @@ public static class Scenes
 
     static void Logo()
     {
+        Cam("Main Camera", null, true).tag = "MainCamera";
         var logoScene = Obj("LogoScene").AddComponent<LogoScene>();
         logoScene.gameObject.AddComponent<AudioSource>().playOnAwake = false;
         logoScene.nextScene = "game";
@@ -377,6 +379,11 @@ public static class Scenes
         manager.resetSkeleButton = Button3D("ResetSkeletonButton", new Vector3(-1.6f, 0.3f, -1f), manager.ResetSkeleton);
         manager.leftMapButton = Button3D("LeftMapButton", new Vector3(-1.2f, 2.6f, -1f), wallManager.GoLeftAMap);
         manager.rightMapButton = Button3D("RightMapButton", new Vector3(1.2f, 2.6f, -1f), wallManager.GoRightAMap);
+        foreach (var mapButton in new[] { manager.leftMapButton, manager.rightMapButton })
+        {
+            mapButton.onReleased.AddListener(manager.UpdateLeftMapButton);
+            mapButton.onReleased.AddListener(manager.UpdateRightMapButtons);
+        }
         manager.rightButtonTexture = new Texture2D(1, 1) { name = "right arrow" };
         manager.rightButtonLocked = new Texture2D(1, 1) { name = "right arrow locked" };
         manager.playButton = Button3D("PlayButton", new Vector3(0.8f, 0.3f, -1f), manager.Play);

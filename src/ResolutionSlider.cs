@@ -24,7 +24,7 @@ public class ResolutionSlider : MonoBehaviour {
     private float textXLeft;
     private float textXRight;
 
-    private float oldValue;
+    private float oldValue = -1;
 
 	// Use this for initialization
 	private void Start () {

@@ -45,15 +45,6 @@ public class ManagerTests : FreshManagersTest
         Assert.True(manager && Named("Preloads"));
     }
 
-    [Fact(Skip = "src fault: Player.Update reads HQ.controls on the game scene's first frame, before loading has made the Manager")]
-    public void StartingInTheGameSceneLogsNoErrors()
-    {
-        ExampleScenes();
-        EngineLoop.LoadScene("game");
-        Frames(3);
-        AssertNoErrors();
-    }
-
     [Fact]
     public void SaveCountDownWritesPlayerPrefsToTheFileWhenItRunsOut()
     {

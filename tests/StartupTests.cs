@@ -10,7 +10,6 @@ using Xunit;
 public class StartupTests : FreshManagersTest
 {
     static GameObject Named(string name) { return EngineLoop.Objects.FirstOrDefault(o => o.name == name); }
-    static string TextOf(string name) { return Named(name).GetComponent<Text>().text; }
     static string[] RowTexts(int row)
     {
         var t = Named("CustomControl" + row).transform;
@@ -69,8 +68,8 @@ public class StartupTests : FreshManagersTest
         Assert.False(Named("ResolutionSliderParent").activeSelf);
         Click(windowMode);
         var choices = EngineLoop.Objects.Where(o => o.name == "WindowMode(Clone)").ToArray();
-        Assert.Equal(new[] { "Windowed", "FullScreen", "WindowedMaximized", "Maximized" },
-            choices.Select(c => c.GetComponent<WindowMode>().text.text).OrderBy(t => (int)System.Enum.Parse<WindowType>(t)));
+        Assert.Equal(new[] { "FullScreen", "Maximized", "Windowed", "WindowedMaximized" },
+            choices.Select(c => c.GetComponent<WindowMode>().text.text).OrderBy(t => t));
         Click(choices.First(c => c.GetComponent<WindowMode>().text.text == "Windowed"));
         Assert.Equal("Windowed", windowMode.GetComponent<WindowMode>().text.text);
         Assert.Equal(0, PlayerPrefs.GetInt("Options_WindowMode", -1));
@@ -142,7 +141,7 @@ public class StartupTests : FreshManagersTest
     }
 
     [Theory]
-    [InlineData(0, "640 x 480", Skip = "src fault: ResolutionSlider.oldValue starts at 0, so a saved index 0 never reaches ResolutionOptions")]
+    [InlineData(0, "640 x 480")]
     [InlineData(1, "800 x 600")]
     [InlineData(9, "1024 x 768")]  // beyond the list: the middle one
     [InlineData(-1, "1024 x 768")] // nothing saved: the middle one

@@ -241,6 +241,12 @@ namespace UnityEngine
             foreach (var c in go.components.ToArray()) if (c is MonoBehaviour mb && Object.IsAlive(mb) && mb.awoken) Invoke(mb, name, args);
         }
 
+        /// <summary>Whether the behaviour has the message, with these many arguments or none.</summary>
+        internal static bool HasMessage(MonoBehaviour mb, string name, int count)
+        {
+            return FindMethod(mb.GetType(), name, count) != null || FindMethod(mb.GetType(), name, 0) != null;
+        }
+
         static MethodInfo FindMethod(Type type, string name, int count)
         {
             var key = (type, name, count);

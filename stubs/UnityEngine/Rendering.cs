@@ -73,11 +73,14 @@ namespace UnityEngine
         /// <summary>Renders nothing: hands a frame to the OnRenderImage messages of this camera's object.</summary>
         internal void Render()
         {
+            // The frame is only made when something receives it: a screen-sized texture each frame
+            // for every camera would make long runs very slow.
+            var receivers = gameObject.GetComponents<MonoBehaviour>().Where(c => c.enabled && EngineLoop.HasMessage(c, "OnRenderImage", 2)).ToArray();
+            if (receivers.Length == 0) return;
             var source = new RenderTexture(pixelWidth, pixelHeight, 0);
             source.Fill(backgroundColor);
             var destination = targetTexture;
-            foreach (var c in gameObject.GetComponents<MonoBehaviour>())
-                if (c.enabled) EngineLoop.Invoke(c, "OnRenderImage", new object[] { source, destination });
+            foreach (var c in receivers) EngineLoop.Invoke(c, "OnRenderImage", new object[] { source, destination });
         }
     }
 
