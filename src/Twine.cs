@@ -326,7 +326,7 @@ public class Twine {
 				return true;
 
 			} else if (parameters[0] == "endif") {
-				if (ifStates.Count == 0) SetCurrentIfState( IfState.Free );
+				if (ifStates.Count == 0 || GetCurrentIfState() == IfState.NextIf || GetCurrentIfState() == IfState.EndIf) SetCurrentIfState( IfState.Free );
 
 				else { bool prevEndifDisabled = GetCurrentIfState() == IfState.EndIf_Disabled; ifStates.RemoveAt( ifStates.Count - 1 ); if (!prevEndifDisabled) SetCurrentIfState( IfState.Free ); }
 				return true;

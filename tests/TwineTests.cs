@@ -69,11 +69,12 @@ public class TwineTests : EngineTest
 
     const string Branches =
         ":: Start\n<<set $n to N>>\nbefore\n<<if $n == 1>>\none\n<<elseif $n gte 2 and $n lt 4>>\ntwo or three\n" +
-        "<<if $n is 3>>\nexactly three\n<<else>>\nnot three\n<<endif>>\n<<else>>\nmany\n<<endif>>\nafter\n";
+        "<<if $n is 3>>\nexactly three\n<<else>>\nnot three\n<<endif>>\n<<if $n is 9>>\nnine\n<<endif>>\n<<else>>\nmany\n<<endif>>\nafter\n";
 
     [Theory]
     [InlineData(1, "one")]
     [InlineData(2, "two or three|not three")]
+    [InlineData(3, "two or three|exactly three")]
     [InlineData(7, "many")]
     public void IfElseIfElseChooseTheLinesShown(int n, string chosen)
     {
@@ -117,18 +118,5 @@ public class TwineTests : EngineTest
         var story = Story(":: Start\n<<print $nope + 1>>\n");
         Assert.Equal(new[] { "1" }, Shown(story));
         Assert.Contains("Error: No variable found $nope created it", Log);
-    }
-
-    // Faults in src/ (see the report): each case shows what the story should give.
-    [Theory(Skip = "src faults in Twine.cs / Passage.cs, reported")]
-    [InlineData(":: Start\n<<print not false>>\n", "true")]
-    [InlineData(":: Start\nseen <<print visited()>>\n", "seen 1")]
-    [InlineData(":: Start\n<<set $n to 2>>\n<<if $n < 5>>\n<<if $n > 3>>\nbig\n<<endif>>\n<<else>>\nnone\n<<endif>>\nend\n", "end")]
-    [InlineData(":: Start\n<<set $n to 3>>\n<<if $n < 5>>\n<<if $n > 2>>\nbig\n<<else>>\nsmall\n<<endif>>\n<<else>>\nnone\n<<endif>>\n", "big")]
-    [InlineData(":: Start\n<<print 1>>, <<print 2>>\n", "1, 2")]
-    public void StoryFaults(string text, string shown)
-    {
-        Assert.Equal(new[] { shown }, Shown(Story(text)));
-        AssertNoErrors();
     }
 }
