@@ -40,13 +40,13 @@ public static class Scenes
         go.transform.position = position;
         return go;
     }
-    static T Text<T>(string name, Transform parent, string text, float width = 160f, float height = 20f) where T : Graphic
+    static Text Text(string name, Transform parent, string text, float width = 160f, float height = 20f)
     {
         var go = Obj(name, parent, true);
         ((RectTransform)go.transform).sizeDelta = new Vector2(width, height);
         var t = go.AddComponent<Text>();
         t.text = text;
-        return t as T;
+        return t;
     }
     public static AudioClip Clip(string name, float seconds) { return AudioClip.Create(name, (int)(seconds * 44100), 1, 44100, false); }
     static Sprite BlankSprite() { return Sprite.Create(new Texture2D(1, 1), new Rect(0, 0, 1, 1), new Vector2(0.5f, 0.5f)); }
@@ -90,11 +90,11 @@ public static class Scenes
         var slider = Obj("ResolutionSlider", sliderParent.transform, true);
         slider.AddComponent<Slider>();
         var resolutionSlider = slider.AddComponent<ResolutionSlider>();
-        resolutionSlider.textXLeftObject = Text<Text>("TextXLeft", sliderParent.transform, "").rectTransform;
+        resolutionSlider.textXLeftObject = Text("TextXLeft", sliderParent.transform, "").rectTransform;
         resolutionSlider.textXLeftObject.anchoredPosition = new Vector2(-150, 30);
-        resolutionSlider.textXRightObject = Text<Text>("TextXRight", sliderParent.transform, "").rectTransform;
+        resolutionSlider.textXRightObject = Text("TextXRight", sliderParent.transform, "").rectTransform;
         resolutionSlider.textXRightObject.anchoredPosition = new Vector2(150, 30);
-        var resText = Text<Text>("ResolutionText", sliderParent.transform, "");
+        var resText = Text("ResolutionText", sliderParent.transform, "");
         resText.rectTransform.anchoredPosition = new Vector2(0, 30);
         resolutionSlider.originalResText = resText.gameObject.AddComponent<ResolutionSliderText>();
 
@@ -103,7 +103,7 @@ public static class Scenes
         windowMode.rectT.sizeDelta = new Vector2(160, 24);
         windowMode.rectT.anchoredPosition = new Vector2(0, 120);
         windowMode.resolutionSliderParent = sliderParent;
-        Text<Text>("Text", windowMode.transform, "");
+        Text("Text", windowMode.transform, "");
 
         var volume = Obj("VolumeSlider", canvas.transform, true);
         volume.transform.localPosition = new Vector3(0, -80, 0);
@@ -123,9 +123,9 @@ public static class Scenes
         var row = Obj("CustomControl", canvas.transform, true).AddComponent<CustomControlUI>();
         row.rectT = (RectTransform)row.transform;
         row.rectT.anchoredPosition = new Vector2(0, 150);
-        Text<Text>("Text", row.transform, "Control", 160, 20);
-        Text<Text>("Text", Obj("InputOne", row.transform, true).transform, "-");
-        Text<Text>("Text", Obj("InputTwo", row.transform, true).transform, "-");
+        Text("Text", row.transform, "Control", 160, 20);
+        Text("Text", Obj("InputOne", row.transform, true).transform, "-");
+        Text("Text", Obj("InputTwo", row.transform, true).transform, "-");
 
         var controls = Obj("StartupControls").AddComponent<StartupControls>();
         controls.nextScene = "loading";

@@ -14,23 +14,16 @@ public class CustomControl
     public InputClass firstInput;
     public InputClass secondInput;
 
-    public CustomControl()
+    public CustomControl() : this(string.Empty, new InputClass(), new InputClass())
     {
-        controlName = string.Empty;
-        type = ControlTypes.Setting;
-        firstInput = new InputClass();
-        secondInput = new InputClass();
     }
 
     /// <summary>
     /// A divider heading.
     /// </summary>
-    public CustomControl(string name)
+    public CustomControl(string name) : this(name, new InputClass(), new InputClass())
     {
-        controlName = name;
         type = ControlTypes.Divider;
-        firstInput = new InputClass();
-        secondInput = new InputClass();
     }
 
     public CustomControl(string name, InputClass first, InputClass second)

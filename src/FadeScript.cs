@@ -41,13 +41,7 @@ public class FadeScript : MonoBehaviour
             yield return new WaitForSeconds(delay_pre);
         }
 
-        float timer = 0;
-        while (timer < duration) {
-            HSVMaterial.CalculateEase(easeType, from, to, timer, duration).SetToMaterial(graphic.material);
-            yield return null;
-            timer += Time.deltaTime;
-        }
-        to.SetToMaterial(graphic.material);
+        yield return HSVMaterial.EaseOnMaterial(graphic.material, from, to, duration, easeType);
 
         if (delay_post > 0) {
             yield return new WaitForSeconds(delay_post);

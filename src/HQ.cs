@@ -101,12 +101,7 @@ public static class HQ
 
 	public static Vector2 EaseVector2(Vector2 current, Vector2 target, float multiplier, float linear)
 	{
-		Vector2 difference = target - current;
-		float distance = difference.magnitude;
-		if (distance == 0) return target;
-		float step = (distance * multiplier + linear) * Time.deltaTime;
-		if (step >= distance) return target;
-		return current + difference / distance * step;
+		return EaseVector3(current, target, multiplier, linear, Time.deltaTime);
 	}
 
 	public static Vector3 EaseVector3(Vector3 current, Vector3 target, float multiplier, float linear, float deltaTime)

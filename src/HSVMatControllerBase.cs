@@ -38,22 +38,9 @@ public class HSVMatControllerBase : MonoBehaviour
     {
         HSVMaterial from = HSVMaterial.GetHSVMat(target);
 
-        float timer = 0;
-        while (timer < time) {
-            HSVMaterial.CalculateEase(easeType, from, to, timer, time).SetToMaterial(target);
-            yield return null;
-            timer += Time.deltaTime;
-        }
-        to.SetToMaterial(target);
-
+        yield return HSVMaterial.EaseOnMaterial(target, from, to, time, easeType);
         if (pingPong) {
-            timer = 0;
-            while (timer < time) {
-                HSVMaterial.CalculateEase(easeType, to, from, timer, time).SetToMaterial(target);
-                yield return null;
-                timer += Time.deltaTime;
-            }
-            from.SetToMaterial(target);
+            yield return HSVMaterial.EaseOnMaterial(target, to, from, time, easeType);
         }
         shiftCoroutine = null;
     }

@@ -1,4 +1,5 @@
 using UnityEngine;
+using System.Collections;
 
 /// <summary>
 /// The hue shift, saturation and value floats of an HSV shader material.
@@ -49,5 +50,19 @@ public class HSVMaterial
             HQ.MathEasing.CalculateEase(type, start.hueShift, end.hueShift, time, duration),
             HQ.MathEasing.CalculateEase(type, start.saturation, end.saturation, time, duration),
             HQ.MathEasing.CalculateEase(type, start.value, end.value, time, duration));
+    }
+
+    /// <summary>
+    /// Eases target's floats from start to end over duration, a step each frame, ending on end.
+    /// </summary>
+    public static IEnumerator EaseOnMaterial(Material target, HSVMaterial start, HSVMaterial end, float duration, HQ.MathEasing.types type)
+    {
+        float timer = 0;
+        while (timer < duration) {
+            CalculateEase(type, start, end, timer, duration).SetToMaterial(target);
+            yield return null;
+            timer += Time.deltaTime;
+        }
+        end.SetToMaterial(target);
     }
 }

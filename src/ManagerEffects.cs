@@ -22,7 +22,7 @@ public class ManagerEffects : MonoBehaviour
 
     void Start()
     {
-
+        precreFadeScript = GetPreCreatedObject(GetPreCreTypeOf("FadeEffect"), "Fade_Normal").GetComponent<FadeScript>();
     }
 
     void OnLevelWasLoaded()
@@ -71,7 +71,6 @@ public class ManagerEffects : MonoBehaviour
 
     public FadeScript GenFade(FadeScript.Type fadeType, float duration, float delay_pre, float delay_post, HSVMaterial startingHSV, HQ.MathEasing.types easeType)
     {
-        precreFadeScript = GetPreCreatedObject(GetPreCreTypeOf("FadeEffect"), "Fade_Normal").GetComponent<FadeScript>();
         precreFadeScript.SetHSV(fadeType, duration, easeType, startingHSV);
         GameObject fadeObject = GenPreCre("FadeEffect", "Fade_Normal", fadeCamera.transform.position + Vector3.forward * 0.15f, fadeCamera.transform);
 

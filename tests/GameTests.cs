@@ -116,7 +116,7 @@ public class GameTests : EngineTest, IDisposable
         Frames(1);
         Assert.Equal(1, Wall.currentMap);
 
-        Game.leftMapButton.PointerRelease(); // hidden since the start: see the skipped test below
+        Release("LeftMapButton");
         Frames(1);
         Assert.Equal(0, Wall.currentMap);
         Assert.Equal(1, WallParent.childCount);
