@@ -31,9 +31,7 @@ namespace UnityStandardAssets.ImageEffects
 
     public class DepthOfField : PostEffectsBase
     {
-        public float focalLength = 10f;
         public float focalSize = 0.05f;
-        public float aperture = 0.5f;
 
         public override bool CheckResources() { return CheckSupport(true); }
     }

@@ -27,14 +27,11 @@ namespace UnityEngine.SceneManagement
     public struct Scene
     {
         public string name;
-        public int buildIndex;
     }
 
-    public enum LoadSceneMode { Single, Additive }
 
     public static class SceneManager
     {
-        public static Scene GetActiveScene() { return new Scene { name = Application.loadedLevelName, buildIndex = Application.loadedLevel }; }
         public static void LoadScene(string sceneName) { Application.LoadLevel(sceneName); }
         public static void LoadScene(int sceneBuildIndex) { Application.LoadLevel(sceneBuildIndex); }
         public static AsyncOperation LoadSceneAsync(string sceneName) { return AsyncOperation.ForScene(sceneName); }

@@ -27,7 +27,6 @@ namespace UnityEngine
         public float pitch = 1f;
         public bool loop;
         public bool playOnAwake = true;
-        public bool mute;
         public float spatialBlend;
         public float minDistance = 1f, maxDistance = 500f;
         public int priority = 128;

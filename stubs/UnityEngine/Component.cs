@@ -37,7 +37,6 @@ namespace UnityEngine
     {
         [SerializeField] bool m_Enabled = true;
         public bool enabled { get { return m_Enabled; } set { m_Enabled = value; } }
-        public bool isActiveAndEnabled { get { return m_Enabled && gameObject.activeInHierarchy; } }
     }
 
     public sealed class Coroutine : YieldInstruction
@@ -56,7 +55,6 @@ namespace UnityEngine
         internal bool awoken, started;
         internal readonly List<Coroutine> coroutines = new List<Coroutine>();
 
-        public bool useGUILayout { get; set; }
 
         public Coroutine StartCoroutine(IEnumerator routine)
         {
@@ -93,7 +91,6 @@ namespace UnityEngine
                 if (first.GetType().Name.Contains("<" + methodName + ">")) EngineLoop.Stop(co);
             }
         }
-        public void StopAllCoroutines() { foreach (var co in coroutines.ToArray()) EngineLoop.Stop(co); }
 
         public void Invoke(string methodName, float time) { StartCoroutine(InvokeLater(methodName, time)); }
         IEnumerator InvokeLater(string methodName, float time)

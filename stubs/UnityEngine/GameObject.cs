@@ -128,12 +128,6 @@ namespace UnityEngine
                 if (IsAlive(go) && go.activeInHierarchy && go.name == name) return go;
             return null;
         }
-        public static GameObject FindWithTag(string tag) { return FindGameObjectsWithTag(tag).FirstOrDefault(); }
-        public static GameObject FindGameObjectWithTag(string tag) { return FindWithTag(tag); }
-        public static GameObject[] FindGameObjectsWithTag(string tag)
-        {
-            return EngineLoop.objects.Where(go => IsAlive(go) && go.activeInHierarchy && go.tag == tag).ToArray();
-        }
 
         public static GameObject CreatePrimitive(PrimitiveType type)
         {

@@ -42,7 +42,6 @@ namespace UnityEngine
             obj.destroyQueued = true;
             EngineLoop.pendingDestroy.Add(obj);
         }
-        public static void DestroyImmediate(Object obj) { if (IsAlive(obj)) EngineLoop.DestroyNow(obj); }
 
         public static void DontDestroyOnLoad(Object target)
         {

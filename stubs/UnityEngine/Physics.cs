@@ -57,17 +57,6 @@ namespace UnityEngine
             for (int i = 0; i < layerNames.Length; i++) if (layerNames[i] == layerName) return i;
             return -1;
         }
-        public static string LayerToName(int layer)
-        {
-            return layer >= 0 && layer < layerNames.Length ? layerNames[layer] ?? "" : "";
-        }
-        public static int GetMask(params string[] layerNames)
-        {
-            int mask = 0;
-            if (layerNames == null) return 0;
-            foreach (var n in layerNames) { int layer = NameToLayer(n); if (layer >= 0) mask |= 1 << layer; }
-            return mask;
-        }
     }
 
     // ---- bounds
@@ -80,7 +69,6 @@ namespace UnityEngine
 
         public Vector3 center { get { return m_Center; } set { m_Center = value; } }
         public Vector3 size { get { return m_Extents * 2f; } set { m_Extents = value * 0.5f; } }
-        public Vector3 extents { get { return m_Extents; } set { m_Extents = value; } }
         public Vector3 min { get { return m_Center - m_Extents; } }
         public Vector3 max { get { return m_Center + m_Extents; } }
 
@@ -88,11 +76,6 @@ namespace UnityEngine
         {
             Vector3 lo = min, hi = max;
             return point.x >= lo.x && point.x <= hi.x && point.y >= lo.y && point.y <= hi.y && point.z >= lo.z && point.z <= hi.z;
-        }
-        public bool Intersects(Bounds bounds)
-        {
-            Vector3 lo = min, hi = max, blo = bounds.min, bhi = bounds.max;
-            return lo.x <= bhi.x && hi.x >= blo.x && lo.y <= bhi.y && hi.y >= blo.y && lo.z <= bhi.z && hi.z >= blo.z;
         }
         public override string ToString() { return "Center: " + m_Center + ", Extents: " + m_Extents; }
     }
@@ -165,8 +148,6 @@ namespace UnityEngine
         [SerializeField] bool m_UseGravity = true;
         [SerializeField] bool m_IsKinematic;
         [SerializeField] float m_MaxAngularVelocity = 7f;
-        [SerializeField] bool m_CustomCenterOfMass;
-        [SerializeField] Vector3 m_CenterOfMass;
         [SerializeField] Quaternion m_InertiaTensorRotation = Quaternion.identity;
 
         // Motion is run-time state, not saved with the object: a clone starts at rest.
@@ -201,18 +182,8 @@ namespace UnityEngine
         public Vector3 position { get { return transform.position; } set { transform.position = value; } }
         public Quaternion rotation { get { return transform.rotation; } set { transform.rotation = value; } }
 
-        /// <summary>Local space; unless set, the centre of the body's first box collider.</summary>
-        public Vector3 centerOfMass
-        {
-            get
-            {
-                if (m_CustomCenterOfMass) return m_CenterOfMass;
-                var box = FirstBox();
-                return box != null && box.gameObject == gameObject ? box.center : Vector3.zero;
-            }
-            set { m_CenterOfMass = value; m_CustomCenterOfMass = true; }
-        }
-        public void ResetCenterOfMass() { m_CustomCenterOfMass = false; m_CenterOfMass = Vector3.zero; }
+        /// <summary>Nothing to reset: bodies turn about their own position here.</summary>
+        public void ResetCenterOfMass() { }
 
         /// <summary>The diagonal of the inertia tensor, worked out from the body's first box collider
         /// as a solid box of this mass (a unit cube when it has none).</summary>
@@ -358,7 +329,6 @@ namespace UnityEngine
     {
         public const int IgnoreRaycastLayer = 1 << 2;
         public const int DefaultRaycastLayers = ~IgnoreRaycastLayer;
-        public const int AllLayers = ~0;
 
         static readonly Vector3 defaultGravity = new Vector3(0f, -9.81f, 0f);
         /// <summary>Stored only: no body falls.</summary>

@@ -9,25 +9,21 @@ using System.Linq;
 namespace UnityEngine
 {
     public enum CameraClearFlags { Skybox = 1, Color = 2, SolidColor = 2, Depth = 3, Nothing = 4 }
-    public enum DepthTextureMode { None = 0, Depth = 1, DepthNormals = 2 }
 
     public class Camera : Behaviour
     {
         public float fieldOfView = 60f;
         public bool orthographic;
         public float orthographicSize = 5f;
-        public float nearClipPlane = 0.3f, farClipPlane = 1000f;
         public float depth;
         public int cullingMask = -1;
         public Color backgroundColor = new Color(0.19f, 0.3f, 0.47f, 0f);
         public CameraClearFlags clearFlags = CameraClearFlags.Skybox;
         public RenderTexture targetTexture;
         public Rect rect = new Rect(0f, 0f, 1f, 1f);
-        public DepthTextureMode depthTextureMode;
         [SerializeField] float m_Aspect = -1f;
 
         public float aspect { get { return m_Aspect > 0f ? m_Aspect : (float)pixelWidth / pixelHeight; } set { m_Aspect = value; } }
-        public void ResetAspect() { m_Aspect = -1f; }
         public int pixelWidth { get { return Mathf.Max(1, Mathf.RoundToInt((targetTexture != null ? targetTexture.width : Screen.width) * rect.width)); } }
         public int pixelHeight { get { return Mathf.Max(1, Mathf.RoundToInt((targetTexture != null ? targetTexture.height : Screen.height) * rect.height)); } }
         public Rect pixelRect { get { float w = targetTexture != null ? targetTexture.width : Screen.width, h = targetTexture != null ? targetTexture.height : Screen.height; return new Rect(rect.x * w, rect.y * h, rect.width * w, rect.height * h); } }
@@ -36,7 +32,6 @@ namespace UnityEngine
         {
             get { return FindObjectsOfType<Camera>().FirstOrDefault(c => c.enabled && c.CompareTag("MainCamera")); }
         }
-        public static Camera[] allCameras { get { return FindObjectsOfType<Camera>().Where(c => c.enabled).ToArray(); } }
 
         public Vector3 ScreenToViewportPoint(Vector3 p)
         {
@@ -62,12 +57,6 @@ namespace UnityEngine
         {
             Vector3 v = WorldToViewportPoint(w); Rect r = pixelRect;
             return new Vector3(r.x + v.x * r.width, r.y + v.y * r.height, v.z);
-        }
-        public Ray ScreenPointToRay(Vector3 p)
-        {
-            Vector3 near = ScreenToWorldPoint(new Vector3(p.x, p.y, nearClipPlane));
-            Vector3 far = ScreenToWorldPoint(new Vector3(p.x, p.y, farClipPlane));
-            return new Ray(near, far - near);
         }
 
         /// <summary>Renders nothing: hands a frame to the OnRenderImage messages of this camera's object.</summary>
@@ -120,7 +109,6 @@ namespace UnityEngine
 
         public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
         public Texture mainTexture { get { return GetTexture("_MainTex"); } set { SetTexture("_MainTex", value); } }
-        public Vector2 mainTextureOffset { get { return GetTextureOffset("_MainTex"); } set { SetTextureOffset("_MainTex", value); } }
 
         public bool HasProperty(string name) { return colors.ContainsKey(name) || floats.ContainsKey(name) || textures.ContainsKey(name); }
         public Color GetColor(string name) { return colors.TryGetValue(name, out var c) ? c : Color.white; }
@@ -133,7 +121,6 @@ namespace UnityEngine
         public void SetTextureOffset(string name, Vector2 value) { offsets[name] = value; }
     }
 
-    public enum FilterMode { Point, Bilinear, Trilinear }
     public enum TextureFormat { Alpha8 = 1, RGB24 = 3, RGBA32 = 4, ARGB32 = 5 }
 
     public class Texture : Object
@@ -141,7 +128,6 @@ namespace UnityEngine
         [SerializeField] protected int m_Width, m_Height;
         public virtual int width { get { return m_Width; } set { m_Width = value; } }
         public virtual int height { get { return m_Height; } set { m_Height = value; } }
-        public FilterMode filterMode;
     }
 
     public class Texture2D : Texture
@@ -155,9 +141,6 @@ namespace UnityEngine
             return pixels[y * m_Width + x];
         }
         public void SetPixel(int x, int y, Color color) { pixels[y * m_Width + x] = color; }
-        public Color[] GetPixels() { return (Color[])pixels.Clone(); }
-        public void SetPixels(Color[] colors) { Array.Copy(colors, pixels, pixels.Length); }
-        public void Apply() { }
     }
 
     public class RenderTexture : Texture2D
@@ -197,7 +180,6 @@ namespace UnityEngine
         Material instance;
 
         public bool enabled { get { return m_Enabled; } set { m_Enabled = value; } }
-        public bool isVisible { get { return m_Enabled && gameObject.activeInHierarchy; } }
         public Material sharedMaterial { get { return m_SharedMaterial; } set { m_SharedMaterial = value; instance = null; } }
         /// <summary>The renderer's own copy of its material, made on first use.</summary>
         public Material material
@@ -210,7 +192,6 @@ namespace UnityEngine
             set { m_SharedMaterial = value; instance = value; }
         }
         public Material[] materials { get { return new[] { material }; } }
-        public int sortingOrder;
     }
 
     public class MeshRenderer : Renderer { }
@@ -220,7 +201,6 @@ namespace UnityEngine
     {
         public Sprite sprite;
         public Color color = Color.white;
-        public bool flipX, flipY;
     }
 
     public class TextAsset : Object
@@ -237,7 +217,6 @@ namespace UnityEngine
         public string text = "";
         public Color color = Color.white;
         public int fontSize;
-        public float characterSize = 1f;
         public TextAnchor anchor;
     }
 }

@@ -19,14 +19,10 @@ namespace UnityEngine
         public static float timeScale { get { return scale; } set { scale = Mathf.Max(0f, value); } }
         public static float deltaTime { get { return inFixedStep ? fixedDeltaTime : scaledDelta; } }
         public static float unscaledDeltaTime { get; private set; }
-        public static float smoothDeltaTime { get { return deltaTime; } }
         public static float time { get; private set; }
-        public static float unscaledTime { get { return realtimeSinceStartup; } }
         public static float fixedTime { get; private set; }
         public static float fixedDeltaTime { get; set; } = 0.02f;
         public static float realtimeSinceStartup { get; private set; }
-        public static int frameCount { get { return EngineLoop.FrameCount; } }
-        public static bool inFixedTimeStep { get { return inFixedStep; } }
 
         internal static void BeginFrame()
         {
@@ -68,12 +64,10 @@ namespace UnityEngine
         static readonly List<KeyValuePair<KeyCode, bool>> queued = new List<KeyValuePair<KeyCode, bool>>();
 
         public static Vector3 mousePosition { get; private set; }
-        public static bool anyKey { get { return held.Count > 0; } }
         public static bool anyKeyDown { get { return down.Count > 0; } }
 
         public static bool GetKey(KeyCode key) { return held.Contains(key); }
         public static bool GetKeyDown(KeyCode key) { return down.Contains(key); }
-        public static bool GetKeyUp(KeyCode key) { return up.Contains(key); }
         public static bool GetMouseButton(int button) { return held.Contains(KeyCode.Mouse0 + button); }
         public static bool GetMouseButtonDown(int button) { return down.Contains(KeyCode.Mouse0 + button); }
         public static bool GetMouseButtonUp(int button) { return up.Contains(KeyCode.Mouse0 + button); }
@@ -160,7 +154,6 @@ namespace UnityEngine
         public static int width { get; private set; } = 1024;
         public static int height { get; private set; } = 768;
         public static bool fullScreen { get; set; }
-        public static float dpi { get { return 96f; } }
         public static Resolution[] resolutions { get { return (Resolution[])list.Clone(); } }
         public static Resolution currentResolution { get { return list[list.Length - 1]; } }
 
@@ -177,11 +170,8 @@ namespace UnityEngine
     public static class Application
     {
         public static bool isPlaying { get { return true; } }
-        public static bool isEditor { get { return false; } }
         public static RuntimePlatform platform { get { return RuntimePlatform.LinuxPlayer; } }
-        public static int targetFrameRate { get; set; } = 60;
         public static string loadedLevelName { get; internal set; } = "";
-        public static int loadedLevel { get { return EngineLoop.SceneIndex(loadedLevelName); } }
 
         public static void LoadLevel(string name) { EngineLoop.RequestScene(name); }
         public static void LoadLevel(int index) { EngineLoop.RequestScene(EngineLoop.SceneName(index)); }

@@ -12,7 +12,6 @@ namespace UnityEngine
     {
         public RenderMode renderMode;
         public Camera worldCamera;
-        public float scaleFactor = 1f;
     }
 
     public static class RectTransformUtility
@@ -47,13 +46,8 @@ namespace UnityEngine.UI
     {
         public string text = "";
         public int fontSize = 14;
-        public TextAnchor alignment;
     }
 
-    public class Image : Graphic
-    {
-        public Sprite sprite;
-    }
 
     public class Slider : Behaviour
     {
@@ -61,7 +55,6 @@ namespace UnityEngine.UI
         public bool wholeNumbers;
         public Events.UnityEvent<float> onValueChanged = new Events.UnityEvent<float>();
 
-        public float minValue { get { return m_MinValue; } set { m_MinValue = value; this.value = m_Value; } }
         public float maxValue { get { return m_MaxValue; } set { m_MaxValue = value; this.value = m_Value; } }
         public float value
         {
@@ -75,7 +68,6 @@ namespace UnityEngine.UI
                 onValueChanged.Invoke(v);
             }
         }
-        public float normalizedValue { get { return Mathf.InverseLerp(m_MinValue, m_MaxValue, m_Value); } set { value = Mathf.Lerp(m_MinValue, m_MaxValue, value); } }
     }
 }
 
@@ -86,7 +78,6 @@ namespace UnityEngine.Events
         readonly List<Action> listeners = new List<Action>();
         public void AddListener(Action call) { listeners.Add(call); }
         public void RemoveListener(Action call) { listeners.Remove(call); }
-        public void RemoveAllListeners() { listeners.Clear(); }
         public void Invoke() { foreach (var l in listeners.ToArray()) l(); }
     }
 
@@ -110,7 +101,6 @@ namespace UnityEngine.EventSystems
     {
         public BaseEventData(EventSystem eventSystem) { currentInputModule = eventSystem; }
         public EventSystem currentInputModule;
-        public GameObject selectedObject;
     }
 
     public class PointerEventData : BaseEventData
@@ -120,7 +110,6 @@ namespace UnityEngine.EventSystems
         public Vector2 position;
         public InputButton button;
         public GameObject pointerPress;
-        public int clickCount = 1;
     }
 
     public class EventSystem : Behaviour
