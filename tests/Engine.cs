@@ -3,6 +3,7 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
+using System.Linq;
 using Manager.StartupMenu;
 using UnityEngine;
 using Xunit;
@@ -32,6 +33,11 @@ public abstract class EngineTest : IDisposable
         WindowMode.originalWindowMode = null;
         WindowMode.options.Clear();
         AttachToManager.managerDefault = null;
+        // The managers that HQ still points at from an earlier test: a scene that reads them before
+        // its Manager exists fails as it would in a fresh run.
+        HQ.main = null; HQ.managerDefault = null; HQ.gen = null; HQ.loading = null; HQ.effects = null;
+        HQ.sound = null; HQ.controls = null; HQ.camController = null; HQ.camInfluencer = null; HQ.player = null;
+        HQ.Preloads.Game = null; HQ.Preloads.Effects = null;
     }
 
     public void Dispose() { EngineLoop.Reset(); }
@@ -43,6 +49,9 @@ public abstract class EngineTest : IDisposable
         EngineLoop.Build(() => result = build());
         return result;
     }
+
+    /// <summary>The live object of that name, active or not.</summary>
+    protected static GameObject Named(string name) { return EngineLoop.Objects.FirstOrDefault(o => o.name == name); }
 
     protected static void Frames(int count) { EngineLoop.RunFrames(count); }
     protected static void Seconds(float seconds) { EngineLoop.RunSeconds(seconds); }

@@ -6,22 +6,8 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Also forgets the managers that HQ still points at from an earlier test, so a scene that
-/// reads them before its Manager exists fails as it would in a fresh run.</summary>
-public abstract class FreshManagersTest : EngineTest
+public class ManagerTests : EngineTest
 {
-    protected FreshManagersTest()
-    {
-        HQ.main = null; HQ.managerDefault = null; HQ.gen = null; HQ.loading = null; HQ.effects = null;
-        HQ.sound = null; HQ.controls = null; HQ.camController = null; HQ.camInfluencer = null; HQ.player = null;
-        HQ.Preloads.Game = null; HQ.Preloads.Effects = null;
-    }
-}
-
-public class ManagerTests : FreshManagersTest
-{
-    static GameObject Named(string name) { return EngineLoop.Objects.FirstOrDefault(o => o.name == name); }
-
     [Theory]
     [InlineData("loading", "logo")] // nothing recorded: the Manager's firstScene
     [InlineData("game", "game")]    // started without a Manager: SceneNode records it, loading brings it back

@@ -7,9 +7,8 @@ using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 
-public class StartupTests : FreshManagersTest
+public class StartupTests : EngineTest
 {
-    static GameObject Named(string name) { return EngineLoop.Objects.FirstOrDefault(o => o.name == name); }
     static string[] RowTexts(int row)
     {
         var t = Named("CustomControl" + row).transform;
