@@ -79,7 +79,7 @@ public struct Passage
             twine.ResetIfStates();
         }
 
-        AppendFinalOutput();
+        GenerateFinalOutput();
 
         if (!forDisplay)
         {
@@ -208,7 +208,7 @@ public struct Passage
                                     text = processedIfsUntil + code.Activate() + text.Substring(i + 2, text.Length - (i + 2));
                                 }
                                 /// Encode <<>> stuff
-                                continue;
+                                break;
                             }
                         }
                     }
@@ -245,6 +245,7 @@ public struct Passage
                                         /// 
 
                                         string[] rawLinksAndCodes = GetRawLinksAndCodesFromString(text, true);
+                                        int linkId = links.Count;
 
                                         for (int n = 0; n < rawLinksAndCodes.Length; n++)
                                         {
@@ -269,7 +270,7 @@ public struct Passage
 
                                                 if (twine.show_rawLinks)
                                                 {
-                                                    stringToDisplay += "[[" +(links.Count - 1)+ "]]";
+                                                    stringToDisplay += "[[" +(linkId++)+ "]]";
                                                 }
                                             }
                                             else stringToDisplay += str_stringToDisplay[n];

@@ -181,7 +181,7 @@ public class Twine {
 
 						if (c > 0 && c + 2 < code_raw.Length) {
 							if ((c + 1 < code_raw.Length && code_raw[c] == '=' && code_raw[c + 1] != '=' && code_raw[c - 1] != '!' && code_raw[c - 1] != '<' && code_raw[c - 1] != '>' && code_raw[c - 1] != '=') ||
-								(code_raw[c] == 't' && code_raw[c + 1] == 'o')) {
+								(code_raw[c] == 't' && code_raw[c + 1] == 'o' && code_raw[c - 1] == ' ' && code_raw[c + 2] == ' ')) {
 								setOrDisplayPrevious = code_raw.Substring( 0, c + 2 );
 								code_raw = code_raw.Substring( c + 2, code_raw.Length - ( c + 2 ) );
 							}

@@ -119,4 +119,39 @@ public class TwineTests : EngineTest
         Assert.Equal(new[] { "1" }, Shown(story));
         Assert.Contains("Error: No variable found $nope created it", Log);
     }
+
+    [Fact]
+    public void CodesCloseTogetherOnOneLineAllRun()
+    {
+        var story = Story(":: Start\nSum <<print 2 * 3 + 1>>, <<print 7 - 10>>.\n<<print 1>><<print 2>>\n");
+        Assert.Equal(new[] { "Sum 7, -3.", "12" }, Shown(story));
+        AssertNoErrors();
+    }
+
+    [Fact]
+    public void ToInsideAVariableNameIsNotTheKeyword()
+    {
+        var story = Story(":: Start\n<<set $stone to 4>>\n<<set $total to 9>>\nStones <<print $stone>>, total <<print $total>>\n");
+        Assert.Equal(new[] { "Stones 4, total 9" }, Shown(story));
+        AssertNoErrors();
+    }
+
+    [Fact]
+    public void SeveralLinksOnALineEachShowTheirOwnNumber()
+    {
+        var story = new Twine(new TextAsset(":: Start\nleft [[one|Start]] and then [[two|Start]]\n[[three|Start]] and [[four|Start]]\n"), true);
+        Assert.Equal(new[] { "left [[0]] and then [[1]]", "[[2]] and [[3]]" }, Shown(story));
+        Assert.Equal(new[] { "one", "two", "three", "four" }, story.GetCurrentPassage().links.Select(l => l.text));
+        Assert.All(story.GetCurrentPassage().links, l => Assert.Equal(0, l.target_id));
+    }
+
+    [Fact]
+    public void ADisplayedPassageShowsOnceOnARevisit()
+    {
+        var story = Story(":: Start\n<<display \"Footer\">>\n[[Again|Start]]\n\n:: Footer\n-- the end --\n");
+        Assert.Equal(new[] { "-- the end --" }, story.displayedPassages.Single().GetOutput());
+        story.GetCurrentPassage().links[0].Activate();
+        Assert.Equal(new[] { "-- the end --" }, story.displayedPassages.Single().GetOutput());
+        AssertNoErrors();
+    }
 }
