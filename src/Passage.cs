@@ -73,7 +73,6 @@ public struct Passage
             twine.DebugMessage("<b><color=purple>= = = Activating Passage (</color>" + this.title + "<color=purple>)= = =</color></b>", Twine.DebugMessageType.Activate);
             twine.SetCurrentPassage(this.id);
             visited++;
-            output.Clear();
 
             twine.displayedPassages.Clear();
             twine.ResetIfStates();
