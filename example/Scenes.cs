@@ -374,8 +374,11 @@ public static class Scenes
         manager.dof = dof;
         manager.seeWallButton1 = Button3D<SeeWall>("SeeWallButton", new Vector3(1.6f, 0.3f, -1f));
         manager.seeWallButton1.onRelease = new UnityEvent();
-        manager.seeWallButton2 = Button3D<SeeWall>("SeeWallCloseButton", new Vector3(1.6f, 0.3f, -1f));
+        manager.seeWallButton2 = Button3D<SeeWall>("SeeWallCloseButton", new Vector3(1.6f, 0.3f, 1f));
         manager.seeWallButton2.onRelease = new UnityEvent();
+        // as the editor wires them: each see-wall button hides itself and shows the other one
+        manager.seeWallButton1.onRelease.AddListener(() => { manager.seeWallButton1.gameObject.SetActive(false); manager.seeWallButton2.gameObject.SetActive(true); });
+        manager.seeWallButton2.onRelease.AddListener(() => { manager.seeWallButton2.gameObject.SetActive(false); manager.seeWallButton1.gameObject.SetActive(true); });
         manager.resetSkeleButton = Button3D("ResetSkeletonButton", new Vector3(-1.6f, 0.3f, -1f), manager.ResetSkeleton);
         manager.leftMapButton = Button3D("LeftMapButton", new Vector3(-1.2f, 2.6f, -1f), wallManager.GoLeftAMap);
         manager.rightMapButton = Button3D("RightMapButton", new Vector3(1.2f, 2.6f, -1f), wallManager.GoRightAMap);

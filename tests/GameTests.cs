@@ -25,6 +25,15 @@ public class GameTests : EngineTest, IDisposable
     static Transform Bone(string name) { return Game.activeSkeleton.transform.Find(name); }
     static void Release(string button) { GameObject.Find(button).GetComponent<Button>().PointerRelease(); }
 
+    /// <summary>Moves the pointer onto this button, which must be on the screen, and clicks it.</summary>
+    static void PointerClick(string button)
+    {
+        Vector3 screen = HQ.camController.cam.WorldToScreenPoint(GameObject.Find(button).transform.position);
+        Assert.True(screen.x > 0 && screen.x < Screen.width && screen.y > 0 && screen.y < Screen.height && screen.z > 0, button + " is on the screen");
+        Input.SimulateMouse(screen.x, screen.y);
+        Press(KeyCode.Mouse0);
+    }
+
     /// <summary>Starts in the game scene with these maps; it goes through loading and comes back.</summary>
     void StartGame(params string[] maps)
     {
@@ -259,8 +268,7 @@ public class GameTests : EngineTest, IDisposable
     public void SeeWallTogglesBetweenThePoseAndWallViewsEasingTheDepthOfField()
     {
         StartGame(Solid);
-        var seeWall = GameObject.Find("SeeWallButton").GetComponent<SeeWall>();
-        seeWall.PointerRelease();
+        PointerClick("SeeWallButton");
         Frames(1);
         Assert.Equal(Game.seeWallNode.transform.position, HQ.camController.targetPosition);
         Assert.InRange(Game.dof.focalSize, 0.7001f, 0.99f);
@@ -268,7 +276,7 @@ public class GameTests : EngineTest, IDisposable
         Assert.Equal(1f, Game.dof.focalSize);
         Assert.True(Vector3.Distance(HQ.camController.transform.position, Game.seeWallNode.transform.position) < 0.01f);
 
-        seeWall.PointerRelease();
+        PointerClick("SeeWallCloseButton");
         Seconds(2);
         Assert.Equal(Game.poseNode.transform.position, HQ.camController.targetPosition);
         Assert.Equal(0.7f, Game.dof.focalSize);
