@@ -22,8 +22,10 @@ public class AttachToManager : MonoBehaviour
 				if (managerDefault.transform.GetChild(z).gameObject == objectsToAttach[i]) {
 					z = managerDefault.transform.childCount;
 					Destroy(objectsToAttach[i]);
-				} else {
+				} else if (z == managerDefault.transform.childCount - 1) {
+					// Not among the children: attach it, and stop before it is checked against itself.
 					objectsToAttach[i].transform.parent = managerDefault.transform;
+					z = managerDefault.transform.childCount;
 				}
 			}
 			

@@ -283,7 +283,7 @@ public class CameraController : ControlTypeTargets {
 				// Each axis gets a random sign and a size between 40% and 100% of the magnitude,
 				// so moveShake.x of 1 gives ±0.4 to ±1. The rig and camera rotations keep the
 				// offset in the view plane.
-				moveShakeOffset = transform.rotation * cam.transform.rotation * new Vector3 ((Random.Range (0f, 1f) < .5f ? 1 : -1) * Random.Range (moveShake.x * .4f, moveShake.x), (Random.Range (0f, 1f) < .5f ? 1 : -1) * Random.Range (moveShake.y * .4f, moveShake.y), 0);
+				moveShakeOffset = transform.rotation * cam.transform.localRotation * new Vector3 ((Random.Range (0f, 1f) < .5f ? 1 : -1) * Random.Range (moveShake.x * .4f, moveShake.x), (Random.Range (0f, 1f) < .5f ? 1 : -1) * Random.Range (moveShake.y * .4f, moveShake.y), 0);
 			}
 			moveShake = HQ.EaseVector2 (moveShake, Vector2.zero, tempMultiplierShakeRecover != -1 ? tempMultiplierShakeRecover : multiplierShakeRecover, tempLinearShakeRecover != -1 ? tempLinearShakeRecover : linearShakeRecovery);
 		}
@@ -318,10 +318,12 @@ public class CameraController : ControlTypeTargets {
 	}
 
 	void ZoomUpdate() {
-		// Both projection values are eased toward the same targetZoom, so the rig works whichever
-		// projection the camera uses.
-		cam.orthographicSize = HQ.EaseFloat(cam.orthographicSize, targetZoom, easeMultiplierZoom, easeLinearZoom);
-		cam.fieldOfView = HQ.EaseFloat(cam.fieldOfView, targetZoom, easeMultiplierZoom, easeLinearZoom);
+		// Both projection values are eased toward the same targetZoom (set to it with snapZoom), so
+		// the rig works whichever projection the camera uses. The easing runs on the value without
+		// this frame's shake and smack offsets, which stay on top.
+		float zoomOffsets = zoomShakeOffset + zoomSmackOffset;
+		cam.orthographicSize = (snapZoom ? targetZoom : HQ.EaseFloat(cam.orthographicSize - zoomOffsets, targetZoom, easeMultiplierZoom, easeLinearZoom)) + zoomOffsets;
+		cam.fieldOfView = (snapZoom ? targetZoom : HQ.EaseFloat(cam.fieldOfView - zoomOffsets, targetZoom, easeMultiplierZoom, easeLinearZoom)) + zoomOffsets;
 		cam.orthographicSize -= zoomShakeOffset;
 		cam.fieldOfView -= zoomShakeOffset;
 		if (zoomShake != 0) {
@@ -363,16 +365,17 @@ public class CameraController : ControlTypeTargets {
 
 	void RollUpdate() {
 		// Signed angle from the camera's current up to the rig's up rotated by targetRoll around
-		// the rig's forward axis.
-		float rollDiff = HQ.SignedAngleBetween (cam.transform.up, Quaternion.AngleAxis (targetRoll, transform.forward) * transform.up, transform.forward);
+		// the rig's forward axis, with the shake and smack offsets taken off the current roll.
+		float rollDiff = HQ.SignedAngleBetween (cam.transform.up, Quaternion.AngleAxis (targetRoll, transform.forward) * transform.up, transform.forward) + rollShakeOffset + rollSmackOffset;
 		// Differences that round to zero at four decimals count as done.
 		if (Mathf.Round(rollDiff * 10000) / 10000 != 0) {
 			// The step is proportional plus constant. A 10° difference with a multiplier of 5, a
 			// linear rate of 2 and a 0.02 s frame gives (50 + 2) * 0.02 = 1.04°.
 			float easedValue = (rollDiff * easeMultiplierRoll + Mathf.Sign (rollDiff) * easeLinearRoll) * Time.deltaTime;
-			// Snaps straight to targetRoll when snapRoll is set or when the step would overshoot.
+			// Snaps straight to targetRoll (the offsets kept on top) when snapRoll is set or when
+			// the step would overshoot.
 			if (snapRoll || Mathf.Abs (easedValue) > Mathf.Abs (rollDiff)) {
-				cam.transform.localRotation = Quaternion.Euler (cam.transform.localRotation.eulerAngles.x, cam.transform.localRotation.eulerAngles.y, targetRoll);
+				cam.transform.localRotation = Quaternion.Euler (cam.transform.localRotation.eulerAngles.x, cam.transform.localRotation.eulerAngles.y, targetRoll + rollShakeOffset + rollSmackOffset);
 			}
 			else {
 				cam.transform.localRotation = Quaternion.Euler (cam.transform.localRotation.eulerAngles.x, cam.transform.localRotation.eulerAngles.y, cam.transform.localRotation.eulerAngles.z + easedValue);

@@ -59,7 +59,8 @@ public class ColourChanger : MonoBehaviour
                 targetMaterial.SetColor(colourChanges[i].colourName, new Color(
                     HQ.MathEasing.CalculateEase(easeType, originalColours[i].r, colourChanges[i].newColour.r, timer, changeDuration),
                     HQ.MathEasing.CalculateEase(easeType, originalColours[i].g, colourChanges[i].newColour.g, timer, changeDuration),
-                    HQ.MathEasing.CalculateEase(easeType, originalColours[i].b, colourChanges[i].newColour.b, timer, changeDuration)));
+                    HQ.MathEasing.CalculateEase(easeType, originalColours[i].b, colourChanges[i].newColour.b, timer, changeDuration),
+                    HQ.MathEasing.CalculateEase(easeType, originalColours[i].a, colourChanges[i].newColour.a, timer, changeDuration)));
             }
 
             yield return null;

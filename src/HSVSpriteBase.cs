@@ -38,7 +38,7 @@ public abstract class HSVSpriteBase : HSVMatControllerBase
 
         tweenEffectParent.transform.localPosition = tweenEffectParent.originalLocalPosition;
 
-        for (int i = 0; i < tweenEffectParent.transform.childCount; i++)
+        for (int i = tweenEffectParent.transform.childCount - 1; i >= 0; i--)
         {
             if (tweenEffectParent.transform.GetChild(i).name == "graphic")
                 runningTweenEffect = false;

@@ -29,7 +29,7 @@ public class LSystem
                 return rules[i].output;
             }
         }
-        return string.Empty;
+        return input;
     }
 
     public struct Rule

@@ -139,7 +139,9 @@ public struct Passage
                 twine.DebugMessage("<color=blue>" + newLine + "</color>", Twine.DebugMessageType.Activate);
             }
 
-            if (i == textLines.Count)
+            // After the last line of the passage being activated; a displayed passage is left out,
+            // as it may stand inside its caller's if-block.
+            if (i == textLines.Count - 1 && twine.GetCurrentPassage().id == id)
             {
                 if (twine.IfStateAbsoluteFree() == false)
                 {

@@ -82,6 +82,7 @@ public class PointerManager : MonoBehaviour
 
 	public Vector3 GetPointAtPlane(Vector3 planeBase)
 	{
-		return ins.pointerRay.origin + ins.pointerRay.direction * (planeBase - ins.pointerRay.origin).magnitude;
+		// Where the pointer's ray meets the plane of constant z through planeBase.
+		return ins.pointerRay.origin + ins.pointerRay.direction * ((planeBase.z - ins.pointerRay.origin.z) / ins.pointerRay.direction.z);
 	}
 }

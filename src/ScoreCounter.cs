@@ -33,7 +33,7 @@ public class ScoreCounter : MonoBehaviour
         if (this.doScoring)
         {
             ScoreBone scoreBone = coll.GetComponent<ScoreBone>();
-            if (scoreBone == null)
+            if (scoreBone == null && coll.transform.parent != null)
             {
                 scoreBone = coll.transform.parent.GetComponent<ScoreBone>();
             }

@@ -563,7 +563,9 @@ public class SkeletonManager : MonoBehaviour
     {
         yield return new WaitForSeconds(1);
         this.scoringNode.Activate();
-        StartCoroutine(BeginScoring());
+        // Kept in wallFinishedCoroutine, so going back to posing stops the scoring too.
+        wallFinishedCoroutine = BeginScoring();
+        StartCoroutine(wallFinishedCoroutine);
     }
 
     public void SeeWallToggle()

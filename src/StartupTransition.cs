@@ -51,12 +51,14 @@ public class StartupTransition : MonoBehaviour {
         transitioning = true;
         Destroy(FindObjectOfType<EventSystem>().gameObject);
 
-        iTween.MoveBy(mainCanvas.gameObject, iTween.Hash(
-            "amount", (goForward ? Vector3.left : Vector3.right) * cameraOrthoWidth,
-            "time", 0.4f,
-            "easetype", iTween.EaseType.easeInExpo));
+        if (doTransitionOut) {
+            iTween.MoveBy(mainCanvas.gameObject, iTween.Hash(
+                "amount", (goForward ? Vector3.left : Vector3.right) * cameraOrthoWidth,
+                "time", 0.4f,
+                "easetype", iTween.EaseType.easeInExpo));
 
-        yield return new WaitForSeconds(0.4f);
+            yield return new WaitForSeconds(0.4f);
+        }
         Application.LoadLevel(scene);
     }
 }

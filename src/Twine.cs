@@ -39,7 +39,7 @@ public class Twine {
 		Debug.LogWarning("TO-DO: Remaining Logic Operators");
 		Debug.LogWarning("TO-DO: Function");
 
-		string[] packages = tweeFile.text.Split(new string[] { ":: " }, StringSplitOptions.RemoveEmptyEntries);
+		string[] packages = tweeFile.text.Replace("\r\n", "\n").Split(new string[] { ":: " }, StringSplitOptions.RemoveEmptyEntries);
 		passages = new Passage[packages.Length];
 
 		DebugMessage("<b><color=blue>= = = Loading Passages = = =</color></b>", DebugMessageType.LoadingPassage);
@@ -458,7 +458,7 @@ public class Twine {
 							if (code_raw[i] == '$') {
 								for (int b = i + 1; b < code_raw.Length; b++) {
 									if ((!Variable.ValidVariableNameChar( code_raw[b] )) || (b == code_raw.Length - 1)) {
-										if (b == code_raw.Length - 1) b++;
+										if (b == code_raw.Length - 1 && Variable.ValidVariableNameChar( code_raw[b] )) b++;
 										string beforeChange = ( code_raw.Substring( 0, i ) + twine.GetVariable( code_raw.Substring( i, b - i ) ).GetValue().data );
 										i = beforeChange.Length - 1;
 										beforeChange += code_raw.Substring( b, code_raw.Length - b );
@@ -634,6 +634,8 @@ public class Twine {
 
 		}
 		string Random_Func( float value, float value2 ) {
+			// Whole-number bounds give a whole number from value to value2, both included.
+			if (value % 1 == 0 && value2 % 1 == 0) return UnityEngine.Random.Range( (int)value, (int)value2 + 1 ).ToString();
 			return UnityEngine.Random.Range(value, value2).ToString();
 		}
 		string Previous() {
@@ -654,7 +656,8 @@ public class Twine {
 					}
 				}
 
-				return visited.ToString();
+				// None of the passages found: never visited.
+				return (visited == int.MaxValue ? 0 : visited).ToString();
 				
 			} else {
 				 Passage p = twine.GetCurrentPassage ();

@@ -74,12 +74,13 @@ public struct Value
                         this.data = value;
                         break;
                     }
+                    if (firstChar == '.') decimalIterator ++;
                 }
                 #endregion - - - - - - - - - - - - - - - - - - - - - - - - 
                 else
                 {
                     #region - - - - - - Float Validation - - - - - - - 
-                    if (!char.IsDigit(value[i]) && value[i] != '.' || decimalIterator > 1)
+                    if (!char.IsDigit(value[i]) && value[i] != '.' || value[i] == '.' && decimalIterator > 0)
                     {
                         /// Some incorrect characters or dots found
                         /// 

@@ -100,12 +100,13 @@ public class CameraTests : EngineTest
     public void ShakesAndSmacksMoveTheViewAndDecayBack()
     {
         var home = new Vector3(1, 2, 3);
-        var rig = Build(() => Rig(home));
+        var rig = Build(() => { var r = Rig(home); r.transform.rotation = Quaternion.Euler(0, 90, 0); return r; });
         rig.ShakeCamera(new Vector2(0.5f, 0.5f), 5f, 10f);
         float moved = 0f, zoomed = 0f, rolled = 0f;
         for (int i = 0; i < 10; i++)
         {
             Frames(1);
+            Assert.Equal(0f, Vector3.Dot(rig.transform.position - home, rig.cam.transform.forward), 3); // in the view plane
             moved = Mathf.Max(moved, Vector3.Distance(rig.transform.position, home));
             zoomed = Mathf.Max(zoomed, Mathf.Abs(rig.cam.fieldOfView - 60f));
             rolled = Mathf.Max(rolled, Mathf.Abs(Mathf.DeltaAngle(0f, rig.cam.transform.localEulerAngles.z)));
@@ -122,6 +123,14 @@ public class CameraTests : EngineTest
         Assert.True(peak > 62f, "peak " + peak);
         Seconds(5);
         Assert.Equal(60f, rig.cam.fieldOfView, 2);
+
+        // A roll smack tilts the view by its full size, and the roll comes back to its target.
+        rig.SmackCamera(Vector2.zero, 0f, 10f);
+        peak = 0f;
+        for (int i = 0; i < 60; i++) { Frames(1); peak = Mathf.Max(peak, Mathf.DeltaAngle(0f, rig.cam.transform.localEulerAngles.z)); }
+        Assert.Equal(10f, peak, 1);
+        Seconds(5);
+        Assert.Equal(0f, Mathf.DeltaAngle(0f, rig.cam.transform.localEulerAngles.z), 1);
     }
 
     [Fact]

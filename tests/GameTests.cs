@@ -211,6 +211,16 @@ public class GameTests : EngineTest, IDisposable
         Assert.True(GameObject.Find("PlayButton"));
         Run(5);
         Assert.Equal(5f, Wall.transform.position.z); // the wall waits for the next Play
+
+        // Stop while the score is tallied ends the tally: the round stays in posing.
+        Press(KeyCode.Space);
+        while (Game.goodWordDisplay.text == string.Empty && Time.time < 30f) Run(1 / 60f);
+        Release("StopButton");
+        Run(8);
+        Assert.Equal(SkeletonManager.PoseMode.Pose, Game.poseMode);
+        Assert.Equal(string.Empty, Game.scoreDisplay.text + Game.goodWordDisplay.text);
+        Assert.Equal(CameraClearFlags.Skybox, HQ.camController.cam.clearFlags);
+        Assert.True(GameObject.Find("PlayButton"));
         AssertNoErrors();
     }
 

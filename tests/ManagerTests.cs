@@ -29,6 +29,11 @@ public class ManagerTests : EngineTest
         Frames(1);
         Assert.Same(manager, HQ.managerDefault.gameObject);
         Assert.True(manager && Named("Preloads"));
+
+        // A later scene's object goes under the Manager beside the children it already has.
+        var extra = Build(() => { var go = new GameObject("Extra"); go.AddComponent<AttachToManager>().objectsToAttach = new[] { go }; return go; });
+        Frames(1);
+        Assert.True(extra && extra.transform.parent == manager.transform);
     }
 
     [Fact]

@@ -21,6 +21,7 @@ public class MiscTests : EngineTest
     [InlineData("A", 4, "A AB ABA ABAAB ABAABABA")]
     [InlineData("AB", 2, "AB ABA ABAAB")]
     [InlineData("B", 0, "B")]
+    [InlineData("A+B", 2, "A+B AB+A ABA+AB")] // a symbol with no rule is copied through
     public void LSystemRewritesTheStringThroughItsRulesEachLoop(string start, int loops, string steps)
     {
         var algae = new LSystem(start, loops, new[] { new LSystem.Rule("A", "AB"), new LSystem.Rule("B", "A"), new LSystem.Rule("B", "X") });

@@ -180,6 +180,8 @@ public class SoundEffectsTests : EngineTest
         var graphic = square.hsvgraphic.transform;
         square.RunTweenEffect(effect, 0.5f, false);
         Assert.True(square.runningTweenEffect && graphic.parent.GetComponent<TweenEffectParent>() != null);
+        var beside = new GameObject("Beside").transform; // a second child of the effect parent
+        beside.SetParent(graphic.parent, false);
         float low = 0f, high = 0f, far = 0f;
         for (int i = 0; i < 30; i++)
         {
@@ -193,6 +195,7 @@ public class SoundEffectsTests : EngineTest
         Seconds(0.2f);
         Assert.False(square.runningTweenEffect);
         Assert.True(graphic.parent == square.transform && graphic.position == Vector3.zero);
+        Assert.True(beside && beside.parent == square.transform);
         Assert.Empty(square.GetComponentsInChildren<TweenEffectParent>(true));
     }
 

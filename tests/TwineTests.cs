@@ -61,6 +61,7 @@ public class TwineTests : EngineTest
     [InlineData("false || true", "true")]
     [InlineData("false or false", "false")]
     [InlineData("!true", "false")]
+    [InlineData("(1 + $x)", "6")] // a variable right before the last character
     public void ExpressionsAreWorkedOut(string expression, string shown)
     {
         Assert.Equal(new[] { shown }, Print(expression));
@@ -85,16 +86,27 @@ public class TwineTests : EngineTest
     [Fact]
     public void FunctionsReportTheWalkThroughTheStory()
     {
-        var story = Story(":: Start\n<<print turns()>>\n<<print passage()>>\n<<print visited(\"Room\")>>\n[[Room]]\n\n" +
+        var story = Story(":: Start\n<<print turns()>>\n<<print passage()>>\n<<print visited(\"Room\")>>\n<<print visited(\"Nowhere\")>>\n[[Room]]\n\n" +
             ":: Room\n<<print previous()>>\n<<print visited()>>\n<<print either(\"red\", \"blue\")>>\n<<print random(1, 4)>>\n[[Start]]\n");
-        Assert.Equal(new[] { "0", "Start", "0" }, Shown(story));
+        Assert.Equal(new[] { "0", "Start", "0", "0" }, Shown(story));
         var room = story.GetCurrentPassage().links[0].Activate();
         Assert.Equal(new[] { "Start", "1" }, room.Take(2));
         Assert.Contains(room[2], new[] { "red", "blue" });
-        Assert.InRange(float.Parse(room[3]), 1f, 4f);
-        Assert.Equal(new[] { "2", "Start", "1" }, story.GetCurrentPassage().links[0].Activate());
+        Assert.InRange(int.Parse(room[3]), 1, 4); // whole-number bounds give a whole number
+        Assert.Equal(new[] { "2", "Start", "1", "0" }, story.GetCurrentPassage().links[0].Activate());
         Assert.Equal("2", story.GetCurrentPassage().links[0].Activate()[1]);
         Assert.Equal(3, story.turns);
+    }
+
+    [Fact]
+    public void AStoryWithWindowsLineEndingsReadsTheSame()
+    {
+        var story = Story(Shop.Replace("\n", "\r\n"));
+        Assert.Equal("Start", story.GetCurrentPassage().title);
+        Assert.Equal(new[] { "Hello.", "Gold: 5" }, Shown(story));
+        Assert.Equal(new[] { "Gold left 3." }, story.GetCurrentPassage().links[0].Activate());
+        Assert.Equal(new[] { "Open all day." }, story.displayedPassages.Single().GetOutput());
+        AssertNoErrors();
     }
 
     [Theory]
