@@ -366,7 +366,8 @@ public class CameraController : ControlTypeTargets {
 	void RollUpdate() {
 		// Signed angle from the camera's current up to the rig's up rotated by targetRoll around
 		// the rig's forward axis, with the shake and smack offsets taken off the current roll.
-		float rollDiff = HQ.SignedAngleBetween (cam.transform.up, Quaternion.AngleAxis (targetRoll, transform.forward) * transform.up, transform.forward) + rollShakeOffset + rollSmackOffset;
+		float rollOffsets = rollShakeOffset + rollSmackOffset;
+		float rollDiff = HQ.SignedAngleBetween (cam.transform.up, Quaternion.AngleAxis (targetRoll, transform.forward) * transform.up, transform.forward) + rollOffsets;
 		// Differences that round to zero at four decimals count as done.
 		if (Mathf.Round(rollDiff * 10000) / 10000 != 0) {
 			// The step is proportional plus constant. A 10° difference with a multiplier of 5, a
@@ -375,7 +376,7 @@ public class CameraController : ControlTypeTargets {
 			// Snaps straight to targetRoll (the offsets kept on top) when snapRoll is set or when
 			// the step would overshoot.
 			if (snapRoll || Mathf.Abs (easedValue) > Mathf.Abs (rollDiff)) {
-				cam.transform.localRotation = Quaternion.Euler (cam.transform.localRotation.eulerAngles.x, cam.transform.localRotation.eulerAngles.y, targetRoll + rollShakeOffset + rollSmackOffset);
+				cam.transform.localRotation = Quaternion.Euler (cam.transform.localRotation.eulerAngles.x, cam.transform.localRotation.eulerAngles.y, targetRoll + rollOffsets);
 			}
 			else {
 				cam.transform.localRotation = Quaternion.Euler (cam.transform.localRotation.eulerAngles.x, cam.transform.localRotation.eulerAngles.y, cam.transform.localRotation.eulerAngles.z + easedValue);
