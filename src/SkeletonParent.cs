@@ -2,10 +2,6 @@ using UnityEngine;
 
 public class SkeletonParent : MonoBehaviour
 {
-    public SkeletonParent()
-    {
-    }
-
     void Start()
     {
     }

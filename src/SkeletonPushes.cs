@@ -5,10 +5,6 @@ public class SkeletonPushes : MonoBehaviour
 {
     Rigidbody[] rbodies;
 
-    public SkeletonPushes()
-    {
-    }
-
     // Use this for initialization
     void Start()
     {
