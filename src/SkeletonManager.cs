@@ -344,7 +344,7 @@ public class SkeletonManager : MonoBehaviour
             {
                 TallyFX();
                 displayScore = HQ.EaseFloat(displayScore, score, 3.0f, 0.5f);
-                float percent = DisplayScore(displayScore);
+                DisplayScore(displayScore);
                 yield return null;
                 timer += Time.deltaTime;
             }
