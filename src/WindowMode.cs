@@ -74,7 +74,7 @@ public class WindowMode : MonoBehaviour, IPointerClickHandler {
             newWM.rectT.localScale = Vector3.one;
             
             newWM.text.text = windowTypeNames[i];
-            newWM.windowType = (WindowType)(int)System.Enum.Parse(typeof(WindowType), windowTypeNames[i], true);
+            newWM.windowType = (WindowType)System.Enum.Parse(typeof(WindowType), windowTypeNames[i], true);
             newWM.targetPosition = rectT.anchoredPosition + -Vector2.up * (rectT.rect.height - 4) * (i + 1);
             newWM.speedMultiplier -= i;
 
