@@ -96,7 +96,7 @@ public abstract class HSVSpriteBase : HSVMatControllerBase
     {
         string effectName;
         float delay;
-        bool colorToPlayer;
+        bool colorToObject;
 
         bool canActivate;
         HSVSpriteBase myObject;
@@ -105,7 +105,7 @@ public abstract class HSVSpriteBase : HSVMatControllerBase
         {
             this.effectName = effectName;
             this.delay = delay;
-            this.colorToPlayer = false;
+            this.colorToObject = false;
             this.myObject = myObject;
             canActivate = true;
         }
@@ -114,7 +114,7 @@ public abstract class HSVSpriteBase : HSVMatControllerBase
         {
             this.effectName = effectName;
             this.delay = delay;
-            this.colorToPlayer = colorToObject;
+            this.colorToObject = colorToObject;
             this.myObject = myObject;
             canActivate = true;
         }
@@ -130,7 +130,7 @@ public abstract class HSVSpriteBase : HSVMatControllerBase
             {
                 canActivate = false;
                 Effect effect = HQ.effects.GenWorldEffect("ChopsquareEffects", effectName, position);
-                if (colorToPlayer)
+                if (colorToObject)
                 {
                     HSVParticleColourController colourController = effect.GetComponent<HSVParticleColourController>();
                     colourController.useStart_Hue = true;
