@@ -1,4 +1,4 @@
-// Job 14, the camera rig: CameraController, camera and target nodes, CameraInfluencer,
+// The camera rig: CameraController, camera and target nodes, CameraInfluencer,
 // ControlTypeTargets and CameraNodeDisplayer, built as the editor lays them out.
 using UnityEngine;
 using Xunit;

@@ -1,4 +1,4 @@
-// Jobs 7 to 13, the game round: the example's game scene (through loading, as the player starts
+// The game round: the example's game scene (through loading, as the player starts
 // it) with small PBM maps written per test, driven by the pointer, the buttons and the keys.
 using System;
 using System.Collections.Generic;

@@ -1,4 +1,4 @@
-// Job 1, boot and managers: the loading scene's Manager, the scene it loads, the objects attached to
+// Boot and managers: the loading scene's Manager, the scene it loads, the objects attached to
 // it, the delayed save and the held-back first quit.
 using System;
 using System.IO;

@@ -1,4 +1,4 @@
-// Jobs 19 to 23: LSystem; ColourChanger, LightNode, DitherOffsetter; CustomPostProcessing;
+// LSystem; ColourChanger, LightNode, DitherOffsetter; CustomPostProcessing;
 // UIPanel, UIBaby, MimicAspectUtility; RotateAround, EnableOnAwake.
 using UnityEngine;
 using Xunit;

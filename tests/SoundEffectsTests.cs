@@ -1,4 +1,4 @@
-// Jobs 15 to 17: sound, effects and generation, and the HSV sprites, with the example's loading
+// Sound, effects and generation, and the HSV sprites, with the example's loading
 // scene as the Manager.
 using System.Linq;
 using UnityEngine;

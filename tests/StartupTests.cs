@@ -1,4 +1,4 @@
-// Jobs 2 to 6, the start-up screens: the logo sequence, the options screen, the window mode applied,
+// The start-up screens: the logo sequence, the options screen, the window mode applied,
 // the controls screen and rebinding on a 3D button, run through the example's scenes.
 using System.Linq;
 using Manager.StartupMenu;
@@ -16,7 +16,7 @@ public class StartupTests : EngineTest
     }
     static void Click(GameObject target) { Assert.True(EventSystem.Click(target)); Frames(1); }
 
-    // ---- job 2
+    // ---- the logo sequence
 
     [Fact]
     public void LogoSceneShowsEachLogoInTurnWithItsSoundThenGoesOnceInTheGame()
@@ -48,7 +48,7 @@ public class StartupTests : EngineTest
         AssertNoErrors();
     }
 
-    // ---- job 3
+    // ---- the options screen
 
     [Fact]
     public void OptionsScreenSlidesInSavesTheChoicesAndGoesOn()
@@ -158,7 +158,7 @@ public class StartupTests : EngineTest
         Assert.Equal(chosen, r.width + " x " + r.height);
     }
 
-    // ---- job 4
+    // ---- the window mode applied
 
     [Theory]
     [InlineData(WindowType.Windowed, 1280, 720, false)]
@@ -186,7 +186,7 @@ public class StartupTests : EngineTest
         AssertNoErrors();
     }
 
-    // ---- job 5
+    // ---- the controls screen
 
     [Fact]
     public void ControlsScreenRebindsAControlThatTheManagerSavesAndThePlayerReads()
@@ -268,7 +268,7 @@ public class StartupTests : EngineTest
         Assert.Equal(KeyCode.UpArrow, StartupControls.customControls[4].firstInput.keyCode);
     }
 
-    // ---- job 6
+    // ---- rebinding on a 3D button
 
     [Theory]
     [InlineData(KeyCode.Alpha1, "1", KeyCode.Alpha1)]

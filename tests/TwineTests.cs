@@ -1,4 +1,4 @@
-// Job 18, the story interpreter: Twine reads a twee text into passages and activates them into
+// The story interpreter: Twine reads a twee text into passages and activates them into
 // output lines and links, running the macros, expressions and functions in them.
 using System.Linq;
 using UnityEngine;
